@@ -41,15 +41,21 @@ namespace AppServer
             return host;
         }
 
-        // The company's tables; a provider's table is made when create is true, else it must exist.
+        // The session's company's tables. Every call but the login goes through here, so a session
+        // that has not logged in gets a fault.
         private Dictionary<string, List<object[]>> Company()
         {
             if (user == null)
                 throw new FaultException("The session has not logged in");
-            if (!Tables.ContainsKey(company))
-                Tables[company] = new Dictionary<string, List<object[]>>();
-            return Tables[company];
+            lock (Tables)
+            {
+                if (!Tables.ContainsKey(company))
+                    Tables[company] = new Dictionary<string, List<object[]>>();
+                return Tables[company];
+            }
         }
+
+        // A provider's table is made when create is true; else it must exist.
 
         private List<object[]> Table(string provider, bool create)
         {
