@@ -56,7 +56,6 @@ namespace AppServer
         }
 
         // A provider's table is made when create is true; else it must exist.
-
         private List<object[]> Table(string provider, bool create)
         {
             Dictionary<string, List<object[]>> tables = Company();
