@@ -56,8 +56,10 @@ namespace KEdPlaacBD
             //Se almacenan los datos para envar el mensaje y que inicialize el server de manera iterativa
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call builds a new channel and replaces com. The earlier channel is not closed
-            // at this point.
+            // Each call builds a new channel and replaces com. The earlier channel is aborted
+            // first, since after a failure it is faulted and cannot be closed.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             ServiceWrapper<IKEdPlaacWCF> wrapper = new ServiceWrapper<IKEdPlaacWCF>(valueA, valueB);
             com = wrapper.Channel;
         }
