@@ -15,7 +15,7 @@ namespace KEdPlaacBD
         /// <summary>
         /// This has to be called first, because every other member uses the channel it creates.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         /// <summary>
         /// A lost connection returns 0 instead of throwing.
         /// </summary>

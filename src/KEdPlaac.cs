@@ -29,8 +29,8 @@ namespace KEdPlaacBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         // Cuando falle al llamar al metodo llama a este metodo el cual  vuelve a inializar el seerver de discovery en este 
         // metodo se almacena la iformacio necesaria para que se de nuevamente la inicializacion
@@ -43,7 +43,7 @@ namespace KEdPlaacBD
             // case that raises here. After communication or timeout failures ProgramLogin returns
             // 0, so a failed re-login is not reported at this point, and the retry that follows
             // runs on the new channel anyway.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
             
@@ -51,16 +51,16 @@ namespace KEdPlaacBD
 
 
         // Metodo de inicializacion del service reference
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
             //Se almacenan los datos para envar el mensaje y que inicialize el server de manera iterativa
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // Each call builds a new channel and replaces com. The earlier channel is aborted
             // first, since after a failure it is faulted and cannot be closed.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            ServiceWrapper<IKEdPlaacWCF> wrapper = new ServiceWrapper<IKEdPlaacWCF>(valueA, valueB);
+            ServiceWrapper<IKEdPlaacWCF> wrapper = new ServiceWrapper<IKEdPlaacWCF>(host, port);
             com = wrapper.Channel;
         }
 

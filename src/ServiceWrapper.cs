@@ -7,17 +7,17 @@ using System.ServiceModel.Description;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Builds the net.tcp channel to the application server: valueA is its host name and valueB
-    /// its port, and the service is named after the contract.
+    /// Builds the net.tcp channel to the application server at host and port. The service is
+    /// named after the contract.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                "net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
+                "net.tcp://" + host + ":" + port + "/" + typeof(T).Name);
             KnownTypesSerializer.Apply(factory.Endpoint.Contract);
             Channel = factory.CreateChannel();
         }
