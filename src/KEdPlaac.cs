@@ -60,8 +60,7 @@ namespace KEdPlaacBD
             // first, since after a failure it is faulted and cannot be closed.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            ServiceWrapper<IKEdPlaacWCF> wrapper = new ServiceWrapper<IKEdPlaacWCF>(host, port);
-            com = wrapper.Channel;
+            com = new ServiceWrapper<IKEdPlaacWCF>(host, port).Channel;
         }
 
         /// <summary>
@@ -130,9 +129,7 @@ namespace KEdPlaacBD
             if (Params is DBNull)
                 Params = "";
             object[] param;
-            // The DBNull check is already settled by the assignment above, so only the object[]
-            // test decides which branch runs.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 param = (object[])Params;
             }
@@ -540,9 +537,7 @@ namespace KEdPlaacBD
                 // A non-array input is reported as a COMException, because the cast is inside the
                 // try block.
                 object[] pData = (object[])pDataIN;
-                int result = com.GenerarRMT(pData);
-                
-                return result;
+                return com.GenerarRMT(pData);
             }
             catch (FaultException faultException)
             {
